@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.IO;
+using System.Globalization;
+
+
+
+namespace Flash_Utility
+{
+    public class hexParser
+    {
+
+        private enum HexRecord_t
+        {
+            BYTE_COUNT,
+            ADD_MSB,
+            ADD_LSB,
+            RECORD_TYPE
+        };
+
+        private enum RecordType_t
+        {
+            RECORD_TYPE_DATA,
+            RECORD_TYPE_EOF,
+            RECORD_TYPE_EXTENDED_SEGMENT_ADD,
+            RECORD_TYPE_START_SEGMENT_ADD,
+            RECORD_TYPE_EXTENDED_LINEAR_ADD,
+            RECORD_TYPE_START_LINEAR_ADD
+        };
+
+        private enum DataRecord_t
+        {
+            DATA1,
+            DATA2,
+            DATA3,
+        };
+
+        const byte NO_OF_INTEL_HEX_PART = (4);
+        const byte FILL_CHAR = 0xff;
+
+        string[] hexFileString;
+
+        byte[] dataBuffer;
+        ushort extendedAddress;
+        byte m_rowSize;
+        uint m_pageSize;
+        int m_memSize;
+
+        /// <summary>
+        /// These are static, so every instance shares and overwrites the same addresses and status.
+        /// </summary>
+        public static uint startAddress;
+        public static uint endAddress;
+        public static string statusMSg;
+        public static Boolean status;
+
+        public hexParser(string inputFile, ulong memSize, byte rowSize, UInt16 pageSize)
+        {
+                m_rowSize = rowSize;
+                m_pageSize = pageSize;
+                m_memSize = (int)memSize;
+
+            // readFile sets status true. It becomes false only if parsing then fails. Exceptions
+            // from File.ReadAllLines propagate to the caller.
+            if(readFile(inputFile))
+            {
+                if (processIntelHexFile() == false)
+                {
+                    statusMSg = "Failed!! Hexfile parsing";
+                    status = false;
+                    Console.WriteLine("Hex File is not processed");
+                }
+            }
+        }
+
+        public bool readFile(string fileName)
+        {
+            hexFileString = File.ReadAllLines(fileName);
+            if(hexFileString.Length == 0)
+            {
+                statusMSg = "Failed!! File is Empty";
+                status = false;
+                return false;
+            }
+            status = true;
+            return true;
+        }
+
+        public bool processIntelHexFile()
+        {
+            // These arrays are replaced by processRecord's out parameters on each line.
+            byte[] hexRecord = new byte[4];
+            byte[] dataRecord = new byte[128];
+            ushort address = 0x00;
+
+            startAddress = 0;
+            endAddress = 0;
+            // Every unwritten address keeps the blank value 0xFF, so gaps between records read as
+            // erased flash.
+            dataBuffer =  Enumerable.Repeat((byte)FILL_CHAR, m_memSize).ToArray();
+
+            foreach (var hexString in hexFileString)
+            {
+                if(processRecord(hexString, out address, out hexRecord, out dataRecord) == true)
+                {
+                 
+
+                   // Builds the full address from the upper 16 bits and the record offset.
+                   // extendedAddress 0x0001 with address 0x2000 gives 0x12000.
+                   uint segBaseAddress = (uint)((extendedAddress << 16) + address);
+
+                    switch (hexRecord[3])
+                    {
+                        case (int)RecordType_t.RECORD_TYPE_DATA:
+                            // The sum is widened to ulong so a large address plus byte count
+                            // cannot wrap past the buffer check. A record that does not fit aborts
+                            // the whole parse.
+                            if ((ulong)segBaseAddress + hexRecord[0] > (ulong)dataBuffer.Length)
+                            {
+                                return false;
+                            }
+                            // Only the first data record sets startAddress. After that, this check
+                            // no longer changes it.
+                            if (startAddress == 0x00)
+                            {
+                                startAddress = segBaseAddress;
+                            }
+                            
+                            // endAddress is one past the last byte written. A 16-byte record at
+                            // 0x100 sets it to 0x110.
+                            endAddress = segBaseAddress + hexRecord[0];
+
+                            Array.Copy(dataRecord, 0, dataBuffer, segBaseAddress, hexRecord[0]);
+                          
+                            break;
+
+                        case (int)RecordType_t.RECORD_TYPE_EOF:
+                            break;
+
+                        case (int)RecordType_t.RECORD_TYPE_EXTENDED_SEGMENT_ADD:
+                            break;
+
+                        case (int)RecordType_t.RECORD_TYPE_START_SEGMENT_ADD:
+                            break;
+
+                        case (int)RecordType_t.RECORD_TYPE_EXTENDED_LINEAR_ADD:
+                            break;
+
+                        case (int)RecordType_t.RECORD_TYPE_START_LINEAR_ADD:
+                            break;
+                    }
+
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+
+        public bool processRecord(string inString, out ushort address, out byte[] hexRecord, out byte[] dataRecord)
+        {
+            address = 0x00;
+            hexRecord = Enumerable.Repeat((byte)FILL_CHAR, NO_OF_INTEL_HEX_PART).ToArray(); 
+            dataRecord = Enumerable.Repeat((byte)FILL_CHAR, m_rowSize).ToArray();
+            // Lines without a leading ':' are skipped and still count as success.
+            if (inString.StartsWith(":") == true)
+            {
+                inString = inString.Remove(0, 1);
+                if (inString.Length < NO_OF_INTEL_HEX_PART * 2)
+                {
+                    return false;
+                }
+                for (byte i = 0; i < NO_OF_INTEL_HEX_PART; i++)
+                {
+                    // byte.Parse throws FormatException on non-hex characters rather than
+                    // returning false.
+                    hexRecord[i] = byte.Parse(inString.Remove(2), NumberStyles.HexNumber);
+                    inString = inString.Remove(0, 2);
+                }
+                // A record may carry at most m_rowSize data bytes, since dataRecord was sized to
+                // m_rowSize above. The remaining text must hold two hex digits per byte.
+                if (hexRecord[0] > dataRecord.Length || inString.Length < hexRecord[0] * 2)
+                {
+                    return false;
+                }
+                // Characters after the data bytes, including the checksum, are not read.
+                for (byte i = 0; i < hexRecord[0]; i++)
+                {
+                    dataRecord[i] = byte.Parse(inString.Remove(2), NumberStyles.HexNumber);
+                    inString = inString.Remove(0, 2);
+                }
+
+                // Big-endian offset: bytes 0x12,0x34 give 0x1234.
+                address = (ushort)((hexRecord[1] << 8) + hexRecord[2]);
+
+                if(hexRecord[3] == (int)RecordType_t.RECORD_TYPE_EXTENDED_LINEAR_ADD)
+                {
+                    // Updates the shared upper address as a side effect, so it applies to every
+                    // following data record. For data bytes 0x00,0x01 it becomes 0x0001.
+                    extendedAddress = (ushort)((dataRecord[0] << 8) + dataRecord[1]);
+                }
+            }
+
+            return true;
+        }
+
+        public void printBuffer(byte[] buffer, ulong size)
+        {
+            for (ulong i = 0; i < size; i++)
+            {
+                // Starts a new output line every 16 bytes.
+                if (((i % 16) == 0))
+                {
+                    Console.WriteLine("\r\n");
+                }
+                Console.Write(buffer[i].ToString("X").PadLeft(2, '0') + " ");
+            }
+
+        }
+
+        public bool getRowData(UInt32 rowStartAddress, out byte[] data) 
+        {
+            UInt32 rowAddress = rowStartAddress & (0xFFFFFF00 | m_rowSize);
+            data = Enumerable.Repeat((byte)0xFF, m_rowSize).ToArray();
+            Array.Copy(dataBuffer, rowAddress, data, 0, m_rowSize);
+
+            return true;
+        }
+
+        public Boolean  getPageData(UInt32 pageStartAddress, out byte[] data)
+        {
+            UInt32 pageAddress = pageStartAddress & (0x0FFFFF00 | m_pageSize);
+            data = Enumerable.Repeat((byte)0xFF, (int)m_pageSize).ToArray();
+              Array.Copy(dataBuffer, pageAddress, data, 0, m_pageSize);
+
+            return true;
+        }
+
+    }
+}
