@@ -121,9 +121,9 @@ namespace Flash_Utility
                             {
                                 return false;
                             }
-                            // Only the first data record sets startAddress. After that, this check
-                            // no longer changes it.
-                            if (startAddress == 0x00)
+                            // Only the first data record sets startAddress, whatever its address:
+                            // endAddress stays 0 until a data record has been stored.
+                            if (endAddress == 0x00)
                             {
                                 startAddress = segBaseAddress;
                             }
@@ -177,9 +177,9 @@ namespace Flash_Utility
                 }
                 for (byte i = 0; i < NO_OF_INTEL_HEX_PART; i++)
                 {
-                    // byte.Parse throws FormatException on non-hex characters rather than
-                    // returning false.
-                    hexRecord[i] = byte.Parse(inString.Remove(2), NumberStyles.HexNumber);
+                    // A non-hex character makes the record malformed, like a short record.
+                    if (!byte.TryParse(inString.Remove(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out hexRecord[i]))
+                        return false;
                     inString = inString.Remove(0, 2);
                 }
                 // A record may carry at most m_rowSize data bytes, since dataRecord was sized to
@@ -191,7 +191,8 @@ namespace Flash_Utility
                 // Characters after the data bytes, including the checksum, are not read.
                 for (byte i = 0; i < hexRecord[0]; i++)
                 {
-                    dataRecord[i] = byte.Parse(inString.Remove(2), NumberStyles.HexNumber);
+                    if (!byte.TryParse(inString.Remove(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out dataRecord[i]))
+                        return false;
                     inString = inString.Remove(0, 2);
                 }
 
