@@ -716,6 +716,7 @@ namespace Flash_Utility
                     chbVerifyAfterWrite.Enabled = false;
                     verifyAfterWriteItem.Enabled = false;
                     chbDateTime.Enabled = false;
+                    clearAllSettingsItem.Enabled = false;
                     setMsgTolblResult(Color.Green, "Port is closed");
                     appendDebugInfoTextbox(Color.Green, cbCOMPort.Text + " port is closed");
                     btnConnectDisconnect.Text = "Connect";

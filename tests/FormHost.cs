@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -8,26 +9,45 @@ using Xunit;
 
 namespace Flash_Utility.Tests
 {
-    /// <summary>Runs the main window on its own UI thread, as Program.Main does, for a test to drive.</summary>
+    /// <summary>
+    /// Shows a main window for a test to drive. All windows live on one UI thread that runs a
+    /// message loop for the whole test run, as Program.Main's thread does for the program.
+    /// </summary>
     sealed class FormHost : IDisposable
     {
+        static readonly Control ui = StartUiThread();
         public readonly serialFlasher Form;
-        readonly Thread thread;
+        readonly ManualResetEventSlim closed = new ManualResetEventSlim();
+
+        static Control StartUiThread()
+        {
+            Control control = null;
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+            return control;
+        }
 
         public FormHost()
         {
             var shown = new ManualResetEventSlim();
-            serialFlasher form = null;
-            thread = new Thread(() =>
+            Form = (serialFlasher)ui.Invoke((Func<serialFlasher>)(() =>
             {
-                form = new serialFlasher();
+                var form = new serialFlasher();
                 form.Shown += (s, e) => shown.Set();
-                Application.Run(form);
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
+                form.FormClosed += (s, e) => closed.Set();
+                form.Show();
+                return form;
+            }));
             Assert.True(shown.Wait(TimeSpan.FromSeconds(30)), "the window did not show");
-            Form = form;
         }
 
         public T Do<T>(Func<serialFlasher, T> f) => (T)Form.Invoke(f, Form);
@@ -57,13 +77,30 @@ namespace Flash_Utility.Tests
             }
         }
 
-        public bool Closed(TimeSpan timeout) => thread.Join(timeout);
+        /// <summary>The modal dialog that the window opened.</summary>
+        public Form WaitForDialog()
+        {
+            Form dialog = null;
+            WaitFor(f => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(d => d != f && d.Visible)) != null, "a dialog");
+            return dialog;
+        }
+
+        /// <summary>Presses a dialog's button and waits until the dialog has gone.</summary>
+        public void Answer(Form dialog, string button)
+        {
+            Do(f => All(dialog).OfType<Button>().First(b => b.Text == button).PerformClick());
+            WaitFor(f => !Application.OpenForms.Cast<Form>().Contains(dialog), "the dialog to close");
+        }
+
+        public static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        public bool Closed(TimeSpan timeout) => closed.Wait(timeout);
 
         public void Dispose()
         {
-            if (thread.IsAlive)
-                Form.BeginInvoke((Action)Form.Close);
-            thread.Join(TimeSpan.FromSeconds(10));
+            if (!closed.IsSet)
+                Do(f => f.Close());
         }
     }
 }

@@ -28,11 +28,10 @@ namespace Flash_Utility.Tests
             using (var host = new FormHost())
             {
                 host.Form.BeginInvoke((Action)(() => host.Menu("Help", "About").PerformClick()));
-                host.WaitFor(f => Application.OpenForms.OfType<about>().Any(), "the About dialog");
-                Assert.Equal("Flash Utility", host.Do(f => Application.OpenForms.OfType<about>().Single().lblName.Text));
-                Assert.Equal("Version " + typeof(serialFlasher).Assembly.GetName().Version, host.Do(f => Application.OpenForms.OfType<about>().Single().lblVersion.Text));
-                host.Do(f => Application.OpenForms.OfType<about>().Single().btnOk.PerformClick());
-                host.WaitFor(f => !Application.OpenForms.OfType<about>().Any(), "the About dialog to close");
+                var dialog = (about)host.WaitForDialog();
+                Assert.Equal("Flash Utility", host.Do(f => dialog.lblName.Text));
+                Assert.Equal("Version " + typeof(serialFlasher).Assembly.GetName().Version, host.Do(f => dialog.lblVersion.Text));
+                host.Answer(dialog, "OK");
             }
         }
 
