@@ -44,6 +44,7 @@ namespace Flash_Utility
 
         byte[] dataBuffer;
         ushort extendedAddress;
+        uint segmentAddress;
         byte m_rowSize;
         uint m_pageSize;
         int m_memSize;
@@ -107,9 +108,9 @@ namespace Flash_Utility
                 {
                  
 
-                   // Builds the full address from the upper 16 bits and the record offset.
-                   // extendedAddress 0x0001 with address 0x2000 gives 0x12000.
-                   uint segBaseAddress = (uint)((extendedAddress << 16) + address);
+                   // Builds the full address from the upper 16 bits, the segment base and the
+                   // record offset. extendedAddress 0x0001 with address 0x2000 gives 0x12000.
+                   uint segBaseAddress = (uint)((extendedAddress << 16) + segmentAddress + address);
 
                     switch (hexRecord[3])
                     {
@@ -205,6 +206,11 @@ namespace Flash_Utility
                     // following data record. For data bytes 0x00,0x01 it becomes 0x0001.
                     extendedAddress = (ushort)((dataRecord[0] << 8) + dataRecord[1]);
                 }
+                else if (hexRecord[3] == (int)RecordType_t.RECORD_TYPE_EXTENDED_SEGMENT_ADD)
+                {
+                    // The segment base is the 16-bit value times 16: 0x10,0x00 gives 0x10000.
+                    segmentAddress = (uint)(((dataRecord[0] << 8) + dataRecord[1]) << 4);
+                }
             }
 
             return true;
@@ -226,7 +232,7 @@ namespace Flash_Utility
 
         public bool getRowData(UInt32 rowStartAddress, out byte[] data) 
         {
-            UInt32 rowAddress = rowStartAddress & (0xFFFFFF00 | m_rowSize);
+            UInt32 rowAddress = rowStartAddress & ~(UInt32)(m_rowSize - 1);
             data = Enumerable.Repeat((byte)0xFF, m_rowSize).ToArray();
             Array.Copy(dataBuffer, rowAddress, data, 0, m_rowSize);
 
@@ -235,7 +241,7 @@ namespace Flash_Utility
 
         public Boolean  getPageData(UInt32 pageStartAddress, out byte[] data)
         {
-            UInt32 pageAddress = pageStartAddress & (0x0FFFFF00 | m_pageSize);
+            UInt32 pageAddress = pageStartAddress & ~(m_pageSize - 1);
             data = Enumerable.Repeat((byte)0xFF, (int)m_pageSize).ToArray();
               Array.Copy(dataBuffer, pageAddress, data, 0, m_pageSize);
 

@@ -21,11 +21,13 @@ namespace Flash_Utility.Tests
             return ":" + string.Concat(bytes.Select(b => b.ToString("X2"))) + checksum.ToString("X2");
         }
 
-        static hexParser Parse(params string[] lines)
+        static hexParser Parse(params string[] lines) => Parse(ROW_SIZE, lines);
+
+        static hexParser Parse(byte rowSize, params string[] lines)
         {
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, lines);
-            try { return new hexParser(file, MEM_SIZE, ROW_SIZE, PAGE_SIZE); }
+            try { return new hexParser(file, MEM_SIZE, rowSize, PAGE_SIZE); }
             finally { File.Delete(file); }
         }
 
@@ -57,6 +59,29 @@ namespace Flash_Utility.Tests
             Assert.True(hexParser.status);
             Assert.Equal(0x0000u, hexParser.startAddress);
             Assert.Equal(0x0802u, hexParser.endAddress);
+        }
+
+        [Fact]
+        public void ExtendedSegmentAddressMovesTheFollowingRecords()
+        {
+            var parser = Parse(Record(0, 0x0000, 0x02, 0x08, 0x00), Record(2, 0, 0x10, 0x00), Record(0, 0x0000, 0xAB), Record(1, 0));
+
+            Assert.Equal(0x10001u, hexParser.endAddress);
+            parser.getRowData(0x0000, out byte[] row);
+            Assert.Equal(new byte[] { 0x02, 0x08, 0x00 }, row.Take(3));
+            parser.getPageData(0x10000, out byte[] page);
+            Assert.Equal(0xAB, page[0]);
+        }
+
+        [Fact]
+        public void RowsAndPagesStartOnTheirBoundaries()
+        {
+            var parser = Parse(64, Record(0, 0x00C0, 0xC0), Record(0, 0x0400, 0x04), Record(1, 0));
+
+            parser.getRowData(0x00C0, out byte[] row);
+            Assert.Equal(0xC0, row[0]);
+            parser.getPageData(0x0500, out byte[] page);
+            Assert.Equal(0x04, page[0]);
         }
 
         [Theory]
