@@ -252,7 +252,7 @@ namespace Flash_Utility
             // anything else keeps growing until then.
             response += spL.ReadExisting();
 
-            byte[] buffer = Encoding.Default.GetBytes(response);
+            byte[] buffer = spL.Encoding.GetBytes(response);
 
             if (buffer.Length != 0)
             {
@@ -396,10 +396,10 @@ namespace Flash_Utility
                             // whether that row needs an erase first or the write is complete.
                             rowCount++;
 
-                            // Number of rows up to and including the row holding the last address.
-                            // For endAddress 0x1234: (0x1200 + 0x80) / 0x80 = 37, so the last row
-                            // written covers 0x1200 to 0x127F.
-                            if (rowCount >= (((hexParser.endAddress & ROW_MASK) + ROW_SIZE) / ROW_SIZE))
+                            // Number of rows up to and including the row holding the last address,
+                            // endAddress - 1. For endAddress 0x1235: (0x1200 + 0x80) / 0x80 = 37, so
+                            // the last row written covers 0x1200 to 0x127F.
+                            if (rowCount >= ((((hexParser.endAddress - 1) & ROW_MASK) + ROW_SIZE) / ROW_SIZE))
                             {
                                 rowCount = 0;
                                 // Clearing this tells the baud rate step to return the device to
@@ -431,7 +431,7 @@ namespace Flash_Utility
                             this.BeginInvoke(new UpdateUiString(setMsgTolblResult), Color.Red, "Failed!!getData at address");
                             this.BeginInvoke(new UpdateUiString(appendDebugInfoTextbox), Color.Red, "data at 0x" + rowAddr.ToString("X").PadLeft(8, '0') + " is out of memory range");
                             Array.Clear(buffer, 0, FRAME_MAX_LEN);
-                            btnFlash.Enabled = true;
+                            this.BeginInvoke(new UpdateUiBtn(updateBtnFlashState), true);
                         }
                         break;
                     case CMD_Type.CMD_VERIFY:
@@ -452,10 +452,10 @@ namespace Flash_Utility
                             UInt16 crc;
 
                             // The checked range is widened to whole pages. For start 0x0180 and
-                            // end 0x1234: startAddr 0x0000, endAddr 0x1000 + 0x400 = 0x1400,
+                            // end 0x1235: startAddr 0x0000, endAddr 0x1000 + 0x400 = 0x1400,
                             // hexSize 0x1400.
                             UInt32 startAddr = (hexParser.startAddress & PAGE_MASK);
-                            UInt32 endAddr = (hexParser.endAddress & PAGE_MASK) + PAGE_SIZE;
+                            UInt32 endAddr = ((hexParser.endAddress - 1) & PAGE_MASK) + PAGE_SIZE;
 
                             UInt32 hexSize = endAddr - startAddr;
 
@@ -483,7 +483,7 @@ namespace Flash_Utility
                                         this.BeginInvoke(new UpdateUiString(setMsgTolblResult), Color.Red, "Failed!!getData at address");
                                         this.BeginInvoke(new UpdateUiString(appendDebugInfoTextbox), Color.Red, "data at 0x" + (startAddr + i).ToString("X").PadLeft(8, '0') + " is out of memory range");
                                         Array.Clear(buffer, 0, FRAME_MAX_LEN);
-                                        btnFlash.Enabled = true;
+                                        this.BeginInvoke(new UpdateUiBtn(updateBtnFlashState), true);
                                         break;
                                     }
                                 }
@@ -501,7 +501,7 @@ namespace Flash_Utility
                                         this.BeginInvoke(new UpdateUiString(setMsgTolblResult), Color.Red, "Failed!!getData at address");
                                         this.BeginInvoke(new UpdateUiString(appendDebugInfoTextbox), Color.Red, "data at 0x" + (startAddr + i).ToString("X").PadLeft(8, '0') + " is out of memory range");
                                         Array.Clear(buffer, 0, FRAME_MAX_LEN);
-                                        btnFlash.Enabled = true;
+                                        this.BeginInvoke(new UpdateUiBtn(updateBtnFlashState), true);
                                         break;
                                     }
                                 }
@@ -591,10 +591,11 @@ namespace Flash_Utility
                             buffer[(int)frm_data.CMD_DATA + i] = (byte)(haveToSetBaud >> (24 - (i * 8)));
                         }
 
-                        // cmd stays the same during the write, because btnFlash_Click sets it to
-                        // erase right after this call.
+                        // Before the write the ACK leads to the erase step, after it to run app.
                         if (flashWriteProcess == false)
                             cmd = (byte)CMD_Type.CMD_RUN_APP;
+                        else
+                            cmd = (byte)CMD_Type.CMD_ERASE;
 
                         break;
                     case CMD_Type.CMD_FLASH_DONE:
@@ -632,24 +633,24 @@ namespace Flash_Utility
         private delegate void UpdateUiArray(byte[] data, UInt64 len);
         private delegate void UpdateUiAfterDeviceIDMatched();
         /// <summary>
-        /// The baud rate command goes out first. cmd and rowCount are set after it, so the ACK for
-        /// the baud change finds the erase step and the first row ready.
+        /// The baud rate command goes out first. rowCount is set before it, and sending it moves cmd
+        /// to the erase step, so the ACK for the baud change finds the erase step and the first row
+        /// ready.
         /// </summary>
         private void btnFlash_Click(object sender, EventArgs e)
         {
             if (m_serial.IsOpen == true)
             {
                 flashWriteProcess = true;
+                // Row index of the first address. For startAddress 0x0180 this is 3, which is not
+                // a multiple of 8, so the first step is a write without an erase.
+                rowCount = (hexParser.startAddress / ROW_SIZE);
                 cmd = (byte)CMD_Type.CMD_SET_BAUDRATE;
                 sendCommand();
 
                 this.BeginInvoke(new UpdateUiString(setMsgTolblResult), Color.Green, "Writing Flash");
                 this.BeginInvoke(new UpdateUiString(appendDebugInfoTextbox), Color.Green, "Flash write is started");
                 btnFlash.Enabled = false;
-                cmd = (byte)CMD_Type.CMD_ERASE;
-                // Row index of the first address. For startAddress 0x0180 this is 3, which is not
-                // a multiple of 8, so the first step is a write without an erase.
-                rowCount = (hexParser.startAddress / ROW_SIZE);
             }
             else
             {
@@ -681,6 +682,9 @@ namespace Flash_Utility
                             m_serial.Parity = Parity.None;
                             m_serial.StopBits = StopBits.One;
                             m_serial.Handshake = Handshake.None;
+                            // Latin-1 keeps every reply byte as it is, 0x90 included.
+                            m_serial.Encoding = Encoding.GetEncoding(28591);
+                            m_serial.DataReceived -= new SerialDataReceivedEventHandler(serialRecv);
                             m_serial.DataReceived += new SerialDataReceivedEventHandler(serialRecv);
                             m_serial.Open();
                         }
@@ -700,6 +704,11 @@ namespace Flash_Utility
                 catch (UnauthorizedAccessException)
                 {
                     appendDebugInfoTextbox(Color.Red, "Unauthorized Access" + m_serial.PortName + " port is not opened");
+                    setMsgTolblResult(Color.Red, "Failed!! Port opening");
+                }
+                catch (System.IO.IOException)
+                {
+                    appendDebugInfoTextbox(Color.Red, m_serial.PortName + " port is not opened");
                     setMsgTolblResult(Color.Red, "Failed!! Port opening");
                 }
             }
@@ -808,6 +817,7 @@ namespace Flash_Utility
             else
             {
                 this.Controls.Remove(rtbDebugInfo);
+                rtbDebugInfo.Dispose();
                 this.Size = new Size(this.Width, this.Height - DEBUGINFO_TEXTBOX_HEIGHT - 10);
             }
         }
@@ -877,7 +887,7 @@ namespace Flash_Utility
                     cmd = (byte)CMD_Type.CMD_CLEAR_ALL;
                     sendCommand();
 
-                    this.BeginInvoke(new UpdateUiString(setMsgTolblResult), Color.Green, "Clearing Register Settings");
+                    setMsgTolblResult(Color.Green, "Clearing Register Settings");
                     // Returns here, so the lines below run only when the port is closed.
                     return;
                 }

@@ -31,6 +31,7 @@ namespace System.IO.Ports
         public Parity Parity { get; set; }
         public StopBits StopBits { get; set; } = StopBits.One;
         public Handshake Handshake { get; set; }
+        public Encoding Encoding { get; set; } = Encoding.ASCII;
         public bool IsOpen => fd >= 0;
 
         /// <summary>Raised on the reader thread with the port as sender; the event data is not filled in.</summary>
@@ -68,12 +69,12 @@ namespace System.IO.Ports
                 throw new IOException("Cannot write to " + PortName + ", errno " + Marshal.GetLastWin32Error());
         }
 
-        /// <summary>The bytes received since the last call, decoded as ASCII like the framework's default encoding.</summary>
+        /// <summary>The bytes received since the last call, decoded with Encoding (ASCII unless set, like the framework's).</summary>
         public string ReadExisting()
         {
             lock (received)
             {
-                string text = Encoding.ASCII.GetString(received.ToArray());
+                string text = Encoding.GetString(received.ToArray());
                 received.SetLength(0);
                 return text;
             }

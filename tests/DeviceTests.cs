@@ -23,13 +23,14 @@ namespace Flash_Utility.Tests
         }
 
         /// <summary>
-        /// Browse opens Mono's own file dialog; the test types the path of a file of a reset jump
-        /// at 0x0000 and code at 0x0800 into its file name box and presses Open, as a user does.
+        /// Browse opens Mono's own file dialog; the test types the path of a file (by default a
+        /// reset jump at 0x0000 and code at 0x0800) into its file name box and presses Open, as a
+        /// user does.
         /// </summary>
-        static void OpenHexFile(FormHost host)
+        static void OpenHexFile(FormHost host, params string[] lines)
         {
             string file = Path.GetTempFileName();
-            File.WriteAllLines(file, new[] { Record(0, 0x0000, 0x02, 0x08, 0x00), Record(0, 0x0800, code), Record(1, 0) });
+            File.WriteAllLines(file, lines.Length > 0 ? lines : new[] { Record(0, 0x0000, 0x02, 0x08, 0x00), Record(0, 0x0800, code), Record(1, 0) });
             host.Form.BeginInvoke((Action)(() => host.Form.btnBrowse.PerformClick()));
             var dialog = host.WaitForDialog();
             host.Do(f => FormHost.All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file);
@@ -75,6 +76,15 @@ namespace Flash_Utility.Tests
                 host.Do(f => f.cbCOMPort.SelectedIndex = -1);
                 host.Do(f => f.btnConnectDisconnect.PerformClick());
                 host.WaitFor(f => f.Controls["tbDebugInfo"].Text.Contains("Please select port settings"), "the port message");
+
+                // A port that was listed and has gone away since.
+                using (var gone = new DeviceLink())
+                {
+                    host.Do(f => f.cbCOMPort.SelectedItem = "Refresh");
+                    host.Do(f => f.cbCOMPort.SelectedItem = gone.Port);
+                }
+                host.Do(f => f.btnConnectDisconnect.PerformClick());
+                Assert.Equal("Failed!! Port opening", host.Do(f => f.lblResult.Text));
 
                 Connect(host, link);
                 Assert.Equal(new[] { "identify id=0x25D2" }, link.WaitForLog("identify"));
@@ -127,15 +137,29 @@ namespace Flash_Utility.Tests
                 }
                 expected.Add("baudrate 9600");
                 expected.Add("run application");
-                // The first baud rate frame may go out again when its ACK comes before btnFlash_Click has moved on to the erase step.
-                var frames = link.Log.Skip(1).Select(l => string.Join(" ", l.Split(' ').Take(2))).ToList();
-                Assert.Equal(expected, frames.Where((l, i) => i == 0 || !(l.StartsWith("baudrate") && l == frames[i - 1])));
+                Assert.Equal(expected, link.Log.Skip(1).Select(l => string.Join(" ", l.Split(' ').Take(2))));
 
                 var flash = Enumerable.Repeat((byte)0xFF, 17 * 128).ToArray();
                 new byte[] { 0x02, 0x08, 0x00 }.CopyTo(flash, 0);
                 code.CopyTo(flash, 0x800);
                 var written = Frames(link, "write").SelectMany(l => Enumerable.Range(0, 128).Select(i => byte.Parse(l.Substring(l.IndexOf("data=") + 5 + 2 * i, 2), NumberStyles.HexNumber)));
                 Assert.Equal(flash, written);
+            }
+        }
+
+        [Fact]
+        public void FlashOfAnImageThatEndsOnAPageStopsThere()
+        {
+            using (var link = new DeviceLink())
+            using (var host = new FormHost())
+            {
+                Connect(host, link);
+                OpenHexFile(host, Enumerable.Range(0, 64).Select(i => Record(0, (ushort)(i * 16), code.Take(16).ToArray())).Concat(new[] { Record(1, 0) }).ToArray());
+
+                Flash(host, link);
+
+                Assert.Equal(new[] { "erase address=0x00000000 length=1024" }, Frames(link, "erase"));
+                Assert.Equal(8, Frames(link, "write").Length);
             }
         }
 
@@ -225,7 +249,7 @@ namespace Flash_Utility.Tests
             using (var link = new DeviceLink(standIn: false))
             using (var host = new FormHost())
             {
-                foreach (var error in new[] { ('B', "Failed!! BADID error"), ('A', "Failed!! Range error") })
+                foreach (var error in new[] { ((char)0x90, "Failed!! unknown command"), ('B', "Failed!! BADID error"), ('A', "Failed!! Range error") })
                 {
                     host.Do(f => f.btnFlash.Enabled = false);
                     host.Do(f => f.cbCOMPort.SelectedItem = link.Port);
