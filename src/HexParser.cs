@@ -37,7 +37,7 @@ namespace Flash_Utility
             DATA3,
         };
 
-        const byte NO_OF_INTEL_HEX_PART = (4);
+        const byte NO_OF_INTEL_HEX_PART = 4;
         const byte FILL_CHAR = 0xff;
 
         string[] hexFileString;
@@ -91,16 +91,15 @@ namespace Flash_Utility
 
         public bool processIntelHexFile()
         {
-            // These arrays are replaced by processRecord's out parameters on each line.
-            byte[] hexRecord = new byte[4];
-            byte[] dataRecord = new byte[128];
-            ushort address = 0x00;
+            byte[] hexRecord;
+            byte[] dataRecord;
+            ushort address;
 
             startAddress = 0;
             endAddress = 0;
             // Every unwritten address keeps the blank value 0xFF, so gaps between records read as
             // erased flash.
-            dataBuffer =  Enumerable.Repeat((byte)FILL_CHAR, m_memSize).ToArray();
+            dataBuffer =  Enumerable.Repeat(FILL_CHAR, m_memSize).ToArray();
 
             foreach (var hexString in hexFileString)
             {
@@ -112,13 +111,13 @@ namespace Flash_Utility
                    // record offset. extendedAddress 0x0001 with address 0x2000 gives 0x12000.
                    uint segBaseAddress = (uint)((extendedAddress << 16) + segmentAddress + address);
 
-                    switch (hexRecord[3])
+                    switch (hexRecord[(int)HexRecord_t.RECORD_TYPE])
                     {
                         case (int)RecordType_t.RECORD_TYPE_DATA:
                             // The sum is widened to ulong so a large address plus byte count
                             // cannot wrap past the buffer check. A record that does not fit aborts
                             // the whole parse.
-                            if ((ulong)segBaseAddress + hexRecord[0] > (ulong)dataBuffer.Length)
+                            if ((ulong)segBaseAddress + hexRecord[(int)HexRecord_t.BYTE_COUNT] > (ulong)dataBuffer.Length)
                             {
                                 return false;
                             }
@@ -131,9 +130,9 @@ namespace Flash_Utility
                             
                             // endAddress is one past the last byte written. A 16-byte record at
                             // 0x100 sets it to 0x110.
-                            endAddress = segBaseAddress + hexRecord[0];
+                            endAddress = segBaseAddress + hexRecord[(int)HexRecord_t.BYTE_COUNT];
 
-                            Array.Copy(dataRecord, 0, dataBuffer, segBaseAddress, hexRecord[0]);
+                            Array.Copy(dataRecord, 0, dataBuffer, segBaseAddress, hexRecord[(int)HexRecord_t.BYTE_COUNT]);
                           
                             break;
 
@@ -166,8 +165,8 @@ namespace Flash_Utility
         public bool processRecord(string inString, out ushort address, out byte[] hexRecord, out byte[] dataRecord)
         {
             address = 0x00;
-            hexRecord = Enumerable.Repeat((byte)FILL_CHAR, NO_OF_INTEL_HEX_PART).ToArray(); 
-            dataRecord = Enumerable.Repeat((byte)FILL_CHAR, m_rowSize).ToArray();
+            hexRecord = Enumerable.Repeat(FILL_CHAR, NO_OF_INTEL_HEX_PART).ToArray(); 
+            dataRecord = Enumerable.Repeat(FILL_CHAR, m_rowSize).ToArray();
             // Lines without a leading ':' are skipped and still count as success.
             if (inString.StartsWith(":") == true)
             {
@@ -185,12 +184,12 @@ namespace Flash_Utility
                 }
                 // A record may carry at most m_rowSize data bytes, since dataRecord was sized to
                 // m_rowSize above. The remaining text must hold two hex digits per byte.
-                if (hexRecord[0] > dataRecord.Length || inString.Length < hexRecord[0] * 2)
+                if (hexRecord[(int)HexRecord_t.BYTE_COUNT] > dataRecord.Length || inString.Length < hexRecord[(int)HexRecord_t.BYTE_COUNT] * 2)
                 {
                     return false;
                 }
                 // Characters after the data bytes, including the checksum, are not read.
-                for (byte i = 0; i < hexRecord[0]; i++)
+                for (byte i = 0; i < hexRecord[(int)HexRecord_t.BYTE_COUNT]; i++)
                 {
                     if (!byte.TryParse(inString.Remove(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out dataRecord[i]))
                         return false;
@@ -198,15 +197,15 @@ namespace Flash_Utility
                 }
 
                 // Big-endian offset: bytes 0x12,0x34 give 0x1234.
-                address = (ushort)((hexRecord[1] << 8) + hexRecord[2]);
+                address = (ushort)((hexRecord[(int)HexRecord_t.ADD_MSB] << 8) + hexRecord[(int)HexRecord_t.ADD_LSB]);
 
-                if(hexRecord[3] == (int)RecordType_t.RECORD_TYPE_EXTENDED_LINEAR_ADD)
+                if(hexRecord[(int)HexRecord_t.RECORD_TYPE] == (int)RecordType_t.RECORD_TYPE_EXTENDED_LINEAR_ADD)
                 {
                     // Updates the shared upper address as a side effect, so it applies to every
                     // following data record. For data bytes 0x00,0x01 it becomes 0x0001.
                     extendedAddress = (ushort)((dataRecord[0] << 8) + dataRecord[1]);
                 }
-                else if (hexRecord[3] == (int)RecordType_t.RECORD_TYPE_EXTENDED_SEGMENT_ADD)
+                else if (hexRecord[(int)HexRecord_t.RECORD_TYPE] == (int)RecordType_t.RECORD_TYPE_EXTENDED_SEGMENT_ADD)
                 {
                     // The segment base is the 16-bit value times 16: 0x10,0x00 gives 0x10000.
                     segmentAddress = (uint)(((dataRecord[0] << 8) + dataRecord[1]) << 4);
@@ -233,7 +232,7 @@ namespace Flash_Utility
         public bool getRowData(UInt32 rowStartAddress, out byte[] data) 
         {
             UInt32 rowAddress = rowStartAddress & ~(UInt32)(m_rowSize - 1);
-            data = Enumerable.Repeat((byte)0xFF, m_rowSize).ToArray();
+            data = Enumerable.Repeat(FILL_CHAR, m_rowSize).ToArray();
             Array.Copy(dataBuffer, rowAddress, data, 0, m_rowSize);
 
             return true;
@@ -242,7 +241,7 @@ namespace Flash_Utility
         public Boolean  getPageData(UInt32 pageStartAddress, out byte[] data)
         {
             UInt32 pageAddress = pageStartAddress & ~(m_pageSize - 1);
-            data = Enumerable.Repeat((byte)0xFF, (int)m_pageSize).ToArray();
+            data = Enumerable.Repeat(FILL_CHAR, (int)m_pageSize).ToArray();
               Array.Copy(dataBuffer, pageAddress, data, 0, m_pageSize);
 
             return true;
