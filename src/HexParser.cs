@@ -54,7 +54,7 @@ namespace Flash_Utility
         /// </summary>
         public static uint startAddress;
         public static uint endAddress;
-        public static string statusMSg;
+        public static string statusMsg;
         public static Boolean status;
 
         public hexParser(string inputFile, ulong memSize, byte rowSize, UInt16 pageSize)
@@ -69,7 +69,7 @@ namespace Flash_Utility
             {
                 if (processIntelHexFile() == false)
                 {
-                    statusMSg = "Failed!! Hexfile parsing";
+                    statusMsg = "Failed!! Hexfile parsing";
                     status = false;
                     Console.WriteLine("Hex File is not processed");
                 }
@@ -81,7 +81,7 @@ namespace Flash_Utility
             hexFileString = File.ReadAllLines(fileName);
             if(hexFileString.Length == 0)
             {
-                statusMSg = "Failed!! File is Empty";
+                statusMsg = "Failed!! File is Empty";
                 status = false;
                 return false;
             }

@@ -767,7 +767,7 @@ namespace Flash_Utility
                 }
                 else
                 {
-                    setMsgTolblResult(Color.Red, hexParser.statusMSg);
+                    setMsgTolblResult(Color.Red, hexParser.statusMsg);
                 }
             }
         }
@@ -867,7 +867,7 @@ namespace Flash_Utility
                 }
                 else
                 {
-                    setMsgTolblResult(Color.Red, hexParser.statusMSg);
+                    setMsgTolblResult(Color.Red, hexParser.statusMsg);
                 }
             }
         }
@@ -960,7 +960,7 @@ namespace Flash_Utility
                 }
                 else
                 {
-                    setMsgTolblResult(Color.Red, hexParser.statusMSg);
+                    setMsgTolblResult(Color.Red, hexParser.statusMsg);
                 }
             }
         }

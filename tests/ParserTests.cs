@@ -94,7 +94,7 @@ namespace Flash_Utility.Tests
             Parse(lines);
 
             Assert.False(hexParser.status);
-            Assert.Equal(message, hexParser.statusMSg);
+            Assert.Equal(message, hexParser.statusMsg);
         }
 
         [Fact]
