@@ -214,11 +214,9 @@ namespace Flash_Utility
         /// </summary>
         public UInt16 calculateCRC(byte[] buff, UInt32 len)
         {
-            UInt16 crc;
-            UInt32 i = 0;
-            crc = 0;
+            UInt16 crc = 0;
 
-            for (; i < len; i++)
+            for (UInt32 i = 0; i < len; i++)
             {
                 byte x = buff[i];
 
@@ -228,7 +226,7 @@ namespace Flash_Utility
                     // shifted CRC is XORed with the polynomial.
                     if (Convert.ToBoolean(((crc & 0x8000) >> 8) ^ (x & 0x80)))
                     {
-                        crc = (UInt16)(((UInt16)crc << 1) ^ 0x1021);
+                        crc = (UInt16)((crc << 1) ^ 0x1021);
                     }
                     else
                     {
@@ -237,7 +235,7 @@ namespace Flash_Utility
                     x <<= 1;
                 }
             }
-            return (UInt16)crc;
+            return crc;
         }
 
         /// <summary>
@@ -261,7 +259,7 @@ namespace Flash_Utility
                    buffer[0] == (byte)frm_ack.FRM_RANGE_ERROR ||
                    buffer[0] == (byte)frm_ack.FRM_UNKNOWN_CMD)
                 {
-                    this.BeginInvoke(new UpdateUiString(appendDebugInfoTextbox), Color.Green, "Response ::: 0x" + ((byte)buffer[0]).ToString("X").PadLeft(2, '0'));
+                    this.BeginInvoke(new UpdateUiString(appendDebugInfoTextbox), Color.Green, "Response ::: 0x" + buffer[0].ToString("X").PadLeft(2, '0'));
                     // Only a lone reply byte drives the sequence. A longer buffer that starts with
                     // a reply byte is logged and then dropped.
                     if (buffer.Length == 1)
@@ -336,7 +334,7 @@ namespace Flash_Utility
                 // Every frame starts with '$', then a length byte, then the command byte and its
                 // data. The length counts the command byte plus data, so the bytes on the wire are
                 // always CMD_LEN + 2.
-                buffer[0] = (byte)frm_ack.FRM_START;
+                buffer[(int)frm_data.START] = (byte)frm_ack.FRM_START;
                 switch ((CMD_Type)cmd)
                 {
                     case CMD_Type.CMD_IDENTIFY:
@@ -373,14 +371,14 @@ namespace Flash_Utility
 
                     case CMD_Type.CMD_WRITE:
                         UInt32 rowAddr = rowCount * ROW_SIZE;
-                        byte[] buff = new byte[ROW_SIZE];
+                        byte[] buff;
 
                         if ((m_hexParser8051.getRowData(rowAddr, out buff)) == true)
                         {
                             // Length 133 is the command byte, a 4-byte row address and 128 data
                             // bytes. With start and length bytes that makes 135, the full frame
                             // size.
-                            buffer[(int)frm_data.CMD_LEN] = (int)CMD_Len.CMD_WRITE_LEN;
+                            buffer[(int)frm_data.CMD_LEN] = (byte)CMD_Len.CMD_WRITE_LEN;
                             buffer[(int)frm_data.CMD] = (byte)CMD_Type.CMD_WRITE;
                             for (byte i = 0; i < 4; i++)
                             {
@@ -459,7 +457,6 @@ namespace Flash_Utility
 
                             UInt32 hexSize = endAddr - startAddr;
 
-                            byte[] tempBuff = new byte[hexSize];
                             byte[] tempPageBuff = new byte[hexSize + ROW_SIZE];
 
                             UInt32 remain = hexSize, i = 0;
@@ -471,7 +468,7 @@ namespace Flash_Utility
                             {
                                 if (remain >= PAGE_SIZE)
                                 {
-                                    byte[] temp = new byte[PAGE_SIZE];
+                                    byte[] temp;
                                     if (m_hexParser8051.getPageData((startAddr + i), out temp) == true)
                                     {
                                         Array.Copy(temp, 0, tempPageBuff, i, PAGE_SIZE);
@@ -489,7 +486,7 @@ namespace Flash_Utility
                                 }
                                 else
                                 {
-                                    byte[] temp = new byte[ROW_SIZE];
+                                    byte[] temp;
                                     if (m_hexParser8051.getRowData((startAddr + i), out temp) == true)
                                     {
                                         Array.Copy(temp, 0, tempPageBuff, i, ROW_SIZE);
@@ -511,8 +508,7 @@ namespace Flash_Utility
                             // row beyond that.
                             if (i >= hexSize)
                             {
-                                Array.Copy(tempPageBuff, 0, tempBuff, 0, hexSize);
-                                crc = calculateCRC(tempBuff, hexSize);
+                                crc = calculateCRC(tempPageBuff, hexSize);
                                 Console.WriteLine("crc value from 0x{0} to 0x{1} is 0x{2}", startAddr.ToString("X").PadLeft(8, '0'), endAddr.ToString("X").PadLeft(8, '0'), crc.ToString("X").PadLeft(8, '0'));
 
                                 for (byte j = 0; j < 4; j++)
@@ -551,8 +547,7 @@ namespace Flash_Utility
                             buffer[(int)frm_data.CMD_LEN] = (byte)CMD_Len.CMD_SYNC_DATE_TIME_LEN;
                             buffer[(int)frm_data.CMD] = (byte)CMD_Type.CMD_SYNC_DATE_TIME;
 
-                            DateTime current = DateTime.Now;
-                            byte[] temp = this.getBytesFromDateTime(current);
+                            byte[] temp = this.getBytesFromDateTime(DateTime.Now);
 
                             // second -> minute -> hour -> day -> month -> year
                             for (byte i = 0; i < 6; i++)
@@ -614,7 +609,7 @@ namespace Flash_Utility
 
                 // Branches that end the sequence or hit an error clear the buffer, so a zero start
                 // byte means nothing is written to the port.
-                if ((byte)buffer[(int)frm_data.START] != 0)
+                if (buffer[(int)frm_data.START] != 0)
                 {
                     this.BeginInvoke(new UpdateUiArray(printBufferToDebugInfoTextbox), buffer, (UInt64)(buffer[(int)frm_data.CMD_LEN] + 2));
                     if (m_serial.IsOpen == true)
