@@ -244,13 +244,13 @@ namespace Flash_Utility
         /// </summary>
         private void serialRecv(object sender, EventArgs e)
         {
-            SerialPort spL = (SerialPort)sender;
+            SerialPort port = (SerialPort)sender;
             // Data can arrive in pieces over several events, so text is collected in response. It
             // is cleared only once the first byte is a known reply. A buffer that starts with
             // anything else keeps growing until then.
-            response += spL.ReadExisting();
+            response += port.ReadExisting();
 
-            byte[] buffer = spL.Encoding.GetBytes(response);
+            byte[] buffer = port.Encoding.GetBytes(response);
 
             if (buffer.Length != 0)
             {
@@ -346,7 +346,7 @@ namespace Flash_Utility
                         buffer[(int)frm_data.CMD_DATA + 1] = (byte)(DEVICE_ID & 0xFF);
                         break;
                     case CMD_Type.CMD_ERASE:
-                        UInt32 _rowAddr = rowCount * ROW_SIZE;
+                        UInt32 pageAddr = rowCount * ROW_SIZE;
                         // Eight rows of 128 bytes make one 1024-byte page, so an erase is sent
                         // only on a page boundary. Each erase ACK then leads to the write of that
                         // page's first row.
@@ -356,7 +356,7 @@ namespace Flash_Utility
                             buffer[(int)frm_data.CMD] = (byte)CMD_Type.CMD_ERASE;
                             for (byte i = 0; i < 4; i++)
                             {
-                                buffer[(int)frm_data.CMD_DATA + i] = (byte)(_rowAddr >> (24 - (i * 8)));
+                                buffer[(int)frm_data.CMD_DATA + i] = (byte)(pageAddr >> (24 - (i * 8)));
                             }
 
 
